@@ -144,7 +144,7 @@ public class Host
         foreach (MoodMeter king in GameObject.FindObjectsOfType<MoodMeter>())
         {
             float width = king.bar.GetComponent<RectTransform>().sizeDelta.x;
-            s.AppendLine($"mood {king.Mood:0.00} [{new string('#', Math.Max(0, (int)(width / 5))),-20}]");
+            s.AppendLine($"mood {king.Mood:0.00} [{new string('#', Math.Max(0, (int)Math.Round(width / 5))),-20}]");
         }
         foreach (JokeDisplay display in GameObject.FindObjectsOfType<JokeDisplay>())
         {

@@ -6,8 +6,6 @@ namespace UnityEngine.InputSystem
 {
     public enum InputActionPhase
     {
-        Disabled,
-        Waiting,
         Started,
         Performed,
         Canceled

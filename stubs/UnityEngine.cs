@@ -399,15 +399,13 @@ namespace UnityEngine
 
     public enum CursorLockMode
     {
-        None,
-        Locked,
         Confined
     }
 
     public static class Cursor
     {
         public static CursorLockMode lockState;
-        public static bool visible = true;
+        public static bool visible;
     }
 
     public class Collider2D : Component

@@ -16,7 +16,7 @@ public class HandMovement : MonoBehaviour
 
     public bool recentlySwapped = false;
     private bool _playingMusic = false;
-    void Start()
+    void OnEnable()
     {
         Cursor.lockState = CursorLockMode.Confined;
         Cursor.visible = false;

@@ -154,7 +154,7 @@ public class JokeDisplay : MonoBehaviour
         // Only a perfect last joke in the scene at index sceneCount - 1 loads the scene at index
         // sceneCount.
         if (SceneManager.GetActiveScene().buildIndex == SceneManager.sceneCount - 1 &&
-            jokes.Length-1 == jokeNumber &&
+            jokes.Length == jokeNumber &&
             correctAnswers == chosenAnswers.Count)
         {
             SceneManager.LoadScene(SceneManager.sceneCount);
@@ -187,7 +187,7 @@ public class JokeDisplay : MonoBehaviour
         yield return new WaitForSeconds(1);
         // Lines without a slot advance on their own after a second; a slot line waits for
         // Answer.Clicked.
-        if (lineIndex < lines.Count && !IsPrompted() )
+        if (lineIndex <= lines.Count && !IsPrompted() )
         {
             ShowNextLine();
             yield return null;

@@ -104,11 +104,26 @@ namespace UnityEngine
                 components.Add(c);
             }
             (c as MonoBehaviour)?.Send("Awake");
+            (c as MonoBehaviour)?.Send("OnEnable");
             return c;
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public void SetActive(bool value) => active = value;
+        // Turning an object off stops the coroutines under it; turning it on sends OnEnable.
+        public void SetActive(bool value)
+        {
+            bool was = activeInHierarchy;
+            active = value;
+            if (activeInHierarchy == was)
+                return;
+            foreach (MonoBehaviour b in all.Where(o => o.Under(this)).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList())
+            {
+                if (was)
+                    b.StopAllCoroutines();
+                else
+                    b.Send("OnEnable");
+            }
+        }
         public bool CompareTag(string tag) => this.tag == tag;
         public static GameObject Find(string name) => all.FirstOrDefault(o => o.activeInHierarchy && o.name == name);
         public static GameObject FindWithTag(string tag) => all.FirstOrDefault(o => o.activeInHierarchy && o.tag == tag);
@@ -266,7 +281,7 @@ namespace UnityEngine
                 b.Send("Update");
             foreach (Coroutine c in routines.ToArray())
             {
-                if (!c.stopped && c.owner.gameObject.activeInHierarchy && Ready(c))
+                if (!c.stopped && Ready(c))
                     Resume(c);
             }
 

@@ -92,7 +92,8 @@ public class GameTests
         Assert.Contains("Why did the chicken cross the road?", host.Run("wait 2"));
         host.Run("wait 3");
         host.Run("click 1");
-        Assert.StartsWith("== Day2", host.Run("wait 4"));
+        Assert.Contains("left  1.00 king's font: The other side?", host.Run("wait 2"));
+        Assert.StartsWith("== Day2", host.Run("wait 3"));
     }
 
     [Fact]

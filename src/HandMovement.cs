@@ -45,8 +45,7 @@ public class HandMovement : MonoBehaviour
                 AudioSource audiolaugh = GetComponent<AudioSource>();
                 // Random.Range takes min then max; with reversed bounds the pitch still falls
                 // between 1 and 3.
-                float pitch = Random.Range(3.0f, 1.0f);
-                audiolaugh.pitch = pitch;
+                audiolaugh.pitch = Random.Range(3.0f, 1.0f);
                 audiolaugh.Play();
                 // Lets Stopmusic cut the laugh off three seconds later.
                 _playingMusic = true;
@@ -60,7 +59,7 @@ public class HandMovement : MonoBehaviour
     {
         while (true)
         {
-            yield return new WaitUntil(() => _playingMusic == true); ;
+            yield return new WaitUntil(() => _playingMusic == true);
             yield return new WaitForSeconds(3f);
             GetComponent<AudioSource>().Stop();
             _playingMusic = false;

@@ -24,7 +24,7 @@ public class JokeDisplay : MonoBehaviour
     List<List<(JokeFormat.FormatMarkers, object)>> lines = new List<List<(JokeFormat.FormatMarkers, object)>>();// stores a list containing all lines generated from the gained joke
     [HideInInspector]
     public List<GameObject> dialogueBoxes = new List<GameObject>(); //hold a list of all lines being said. 
-    public int lineIndex = +0;
+    public int lineIndex = 0;
 
     [HideInInspector]
     public static bool busy;

@@ -41,7 +41,7 @@ public class Answer : TalkBox
         StartCoroutine(DisplayConversation());
 
     }
-    public override void SetDisplay(string text, bool speaker)
+    public override void SetDisplay(string text, bool king)
     {
         textBoxText.text = text;
         this.text = text;

@@ -40,8 +40,8 @@ public class HandMovement : MonoBehaviour
             return; 
         // A tiny radius makes this a point test at the hand's position; only the first collider
         // tagged Answer is used.
-        foreach(Collider2D cols in Physics2D.OverlapCircleAll(transform.position, 0.01f)) {
-            if (cols.gameObject.CompareTag("Answer")) {
+        foreach(Collider2D col in Physics2D.OverlapCircleAll(transform.position, 0.01f)) {
+            if (col.gameObject.CompareTag("Answer")) {
                 AudioSource audiolaugh = GetComponent<AudioSource>();
                 // Random.Range takes min then max; with reversed bounds the pitch still falls
                 // between 1 and 3.
@@ -49,7 +49,7 @@ public class HandMovement : MonoBehaviour
                 audiolaugh.Play();
                 // Lets Stopmusic cut the laugh off three seconds later.
                 _playingMusic = true;
-                cols.GetComponent<Answer>().Clicked();
+                col.GetComponent<Answer>().Clicked();
                 return;
             }
         }

@@ -9,10 +9,10 @@ public class SoundSpeedBasedOnAnger : MonoBehaviour
         _backgroundMusic = GetComponent<AudioSource>();
     }
 
-    public void PitchIncrease(float valueIncrease)
+    public void PitchIncrease(float mood)
     {
         // Mood 1 gives normal pitch 1; mood 0 gives double pitch 2.
-        _backgroundMusic.pitch = 1 + (1 - valueIncrease);
+        _backgroundMusic.pitch = 1 + (1 - mood);
     }
 
     public void StopPlaying()

@@ -16,13 +16,13 @@ public class TalkBox : MonoBehaviour
     protected void Display()
     { 
         // Adds a row of height for every 15 characters; 32 characters gives three rows.
-        int a = text.Length / 15;
+        int extraRows = text.Length / 15;
 
         // Width is capped at 70 so long lines wrap instead of growing the box.
-        float s = Mathf.Clamp(textBoxText.preferredWidth, 0, 70f);
-        textBox.sizeDelta = new Vector2(s, 10 * (1 + a));
-        background.size = new Vector2(0.3f + s/10, 1 + a);
-        GetComponent<BoxCollider2D>().size = new Vector2(0.3f + s/10, 1f);
+        float width = Mathf.Clamp(textBoxText.preferredWidth, 0, 70f);
+        textBox.sizeDelta = new Vector2(width, 10 * (1 + extraRows));
+        background.size = new Vector2(0.3f + width/10, 1 + extraRows);
+        GetComponent<BoxCollider2D>().size = new Vector2(0.3f + width/10, 1f);
 
     }
 
